@@ -1,9 +1,9 @@
-// Stand-in for EvbeRel Setup, the host that loads the plug-in.
+// Stand-in for EvbeRel Setup, the plug-in's host.
 using System;
-using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using StatusProgressBarNS;
 
 namespace SetupNS
 {
@@ -14,13 +14,12 @@ namespace SetupNS
 
     public static class CSetup
     {
-        // Setup.exe pluginPath rootPath
         [STAThread]
         public static void Main(string[] args)
         {
-            Type pluginType = Assembly.LoadFrom(args[0]).GetExportedTypes().First(t => typeof(IPreInstallCleanUp).IsAssignableFrom(t));
-            var window = new BackgroundWinNS.CBackgroundWin { Text = "EvbeRel Setup" };
-            window.Shown += (sender, e) => ((IPreInstallCleanUp)Activator.CreateInstance(pluginType)).RunPreInstallCleanup(args[1], window, window.Text);
+            var plugin = (IPreInstallCleanUp)Activator.CreateInstance(Array.Find(Assembly.LoadFrom(args[0]).GetExportedTypes(), typeof(IPreInstallCleanUp).IsAssignableFrom));
+            var window = new BackgroundWinNS.CBackgroundWin();
+            window.Shown += (sender, e) => plugin.RunPreInstallCleanup(args[1], window, "EvbeRel Setup");
             Application.Run(window);
         }
     }
@@ -28,27 +27,15 @@ namespace SetupNS
 
 namespace BackgroundWinNS
 {
-    using StatusProgressBarNS;
-
     public class CBackgroundWin : Form
     {
         private readonly ProgressBar progressBar = new ProgressBar { Dock = DockStyle.Bottom };
 
-        public CBackgroundWin()
-        {
-            Controls.Add(progressBar);
-        }
+        public CBackgroundWin() => Controls.Add(progressBar);
 
-        public void SendStatusProgressBarSetTextEvent(CStatusProgressBarSetTextEventArgs e)
-        {
-            Text = e.Text;
-        }
+        public void SendStatusProgressBarSetTextEvent(CStatusProgressBarSetTextEventArgs e) => Text = e.Text;
 
-        public void SendStatusProgressBarSetupEvent(CStatusProgressBarSetupEventArgs e)
-        {
-            progressBar.Maximum = e.Maximum;
-            progressBar.Step = e.Step;
-        }
+        public void SendStatusProgressBarSetupEvent(CStatusProgressBarSetupEventArgs e) => (progressBar.Maximum, progressBar.Step) = (e.Maximum, e.Step);
 
         public void SendStatusProgressBarPerformStepEvent(CStatusProgressBarPerformStepEventArgs e)
         {
@@ -60,35 +47,25 @@ namespace BackgroundWinNS
 
 namespace StatusProgressBarNS
 {
-    public class CStatusProgressBarSetTextEventArgs : EventArgs
+    public class CStatusProgressBarSetTextEventArgs
     {
         public readonly string Text;
 
-        public CStatusProgressBarSetTextEventArgs(string text, bool showProgressBar)
+        public CStatusProgressBarSetTextEventArgs(string text, bool showProgressBar) => Text = text;
+    }
+
+    public class CStatusProgressBarPerformStepEventArgs : CStatusProgressBarSetTextEventArgs
+    {
+        public CStatusProgressBarPerformStepEventArgs(string text) : base(text, true)
         {
-            Text = text;
         }
     }
 
-    public class CStatusProgressBarSetupEventArgs : EventArgs
+    public class CStatusProgressBarSetupEventArgs
     {
         public readonly int Maximum, Step;
 
-        public CStatusProgressBarSetupEventArgs(int minimum, int maximum, int step)
-        {
-            Maximum = maximum;
-            Step = step;
-        }
-    }
-
-    public class CStatusProgressBarPerformStepEventArgs : EventArgs
-    {
-        public readonly string Text;
-
-        public CStatusProgressBarPerformStepEventArgs(string text)
-        {
-            Text = text;
-        }
+        public CStatusProgressBarSetupEventArgs(int minimum, int maximum, int step) => (Maximum, Step) = (maximum, step);
     }
 }
 
@@ -96,15 +73,12 @@ namespace SetupInitNS
 {
     public class CSetupInit
     {
-        private static CSetupInit instance;
+        private static readonly CSetupInit instance = new CSetupInit();
+        public string MSILoggingFolder = Environment.GetEnvironmentVariable("MSI_LOGGING_FOLDER");
 
-        public static CSetupInit GetInstance(bool reload)
-        {
-            return instance = instance ?? new CSetupInit { MSILoggingFolder = Environment.GetEnvironmentVariable("MSI_LOGGING_FOLDER") };
-        }
+        public static CSetupInit GetInstance(bool reload) => instance;
 
-        public string MSILoggingFolder { get; set; }
-        public bool EnableMSILogging { get { return !String.IsNullOrEmpty(MSILoggingFolder); } }
+        public bool EnableMSILogging => MSILoggingFolder != null;
     }
 }
 
@@ -112,11 +86,7 @@ namespace NativeMethodsNS
 {
     public static class CNativeMethods
     {
-        // No 8.3 names here: a short path is the path itself.
-        public static int GetShortPathName(string longPath, StringBuilder shortPath, int bufferLength)
-        {
-            shortPath.Append(longPath);
-            return longPath.Length;
-        }
+        // no 8.3 names here
+        public static int GetShortPathName(string longPath, StringBuilder shortPath, int bufferLength) => shortPath.Append(longPath).Length;
     }
 }

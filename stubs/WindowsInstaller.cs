@@ -1,7 +1,5 @@
-// Stand-in for Windows Installer's .NET API: the installed products are the lines
-// "{ProductCode} {UpgradeCode} version name" of the file that MSI_PRODUCTS names.
+// Stand-in for Windows Installer: products are the lines of file $MSI_PRODUCTS
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -19,26 +17,20 @@ namespace Microsoft.Deployment.WindowsInstaller
 
     public class ProductInstallation
     {
-        public string ProductCode { get; private set; }
-        public string ProductName { get; private set; }
-        public Version ProductVersion { get; private set; }
+        public string ProductCode, ProductName;
+        public Version ProductVersion;
 
-        public static IEnumerable<ProductInstallation> GetRelatedProducts(string upgradeCode)
-        {
-            return from line in File.ReadAllLines(Installer.ProductsFile)
-                   let fields = line.Split(new[] { ' ' }, 4)
-                   where fields[1] == upgradeCode
-                   select new ProductInstallation { ProductCode = fields[0], ProductVersion = new Version(fields[2]), ProductName = fields[3] };
-        }
+        public static ProductInstallation[] GetRelatedProducts(string upgradeCode) => File.ReadAllLines(Installer.ProductsFile)
+            .Select(line => line.Split(new[] { ' ' }, 4)).Where(fields => fields[1] == upgradeCode)
+            .Select(fields => new ProductInstallation { ProductCode = fields[0], ProductVersion = new Version(fields[2]), ProductName = fields[3] }).ToArray();
     }
 
     public static class Installer
     {
-        internal static string ProductsFile { get { return Environment.GetEnvironmentVariable("MSI_PRODUCTS"); } }
+        internal static string ProductsFile => Environment.GetEnvironmentVariable("MSI_PRODUCTS");
 
         public static void SetInternalUI(InstallUIOptions uiOptions)
         {
-            // no UI to set here
         }
 
         public static void ConfigureProduct(string productCode, int installLevel, InstallState installState, string commandLine)
