@@ -78,7 +78,7 @@ namespace SetupInitNS
 
         public static CSetupInit GetInstance(bool reload) => instance;
 
-        public bool EnableMSILogging => MSILoggingFolder != null;
+        public bool EnableMSILogging => !String.IsNullOrEmpty(MSILoggingFolder);
     }
 }
 
