@@ -29,19 +29,13 @@ namespace BackgroundWinNS
 {
     public class CBackgroundWin : Form
     {
-        private readonly ProgressBar progressBar = new ProgressBar { Dock = DockStyle.Bottom };
-
-        public CBackgroundWin() => Controls.Add(progressBar);
-
         public void SendStatusProgressBarSetTextEvent(CStatusProgressBarSetTextEventArgs e) => Text = e.Text;
 
-        public void SendStatusProgressBarSetupEvent(CStatusProgressBarSetupEventArgs e) => (progressBar.Maximum, progressBar.Step) = (e.Maximum, e.Step);
-
-        public void SendStatusProgressBarPerformStepEvent(CStatusProgressBarPerformStepEventArgs e)
+        public void SendStatusProgressBarSetupEvent(CStatusProgressBarSetupEventArgs e)
         {
-            Text = e.Text;
-            progressBar.PerformStep();
         }
+
+        public void SendStatusProgressBarPerformStepEvent(CStatusProgressBarPerformStepEventArgs e) => SendStatusProgressBarSetTextEvent(e);
     }
 }
 
@@ -63,9 +57,9 @@ namespace StatusProgressBarNS
 
     public class CStatusProgressBarSetupEventArgs
     {
-        public readonly int Maximum, Step;
-
-        public CStatusProgressBarSetupEventArgs(int minimum, int maximum, int step) => (Maximum, Step) = (maximum, step);
+        public CStatusProgressBarSetupEventArgs(int minimum, int maximum, int step)
+        {
+        }
     }
 }
 
