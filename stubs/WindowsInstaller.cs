@@ -10,6 +10,11 @@ namespace Microsoft.Deployment.WindowsInstaller
         Silent
     }
 
+    public enum InstallLogModes
+    {
+        Verbose
+    }
+
     public enum InstallState
     {
         Absent
@@ -28,6 +33,9 @@ namespace Microsoft.Deployment.WindowsInstaller
     public static class Installer
     {
         internal static string ProductsFile => Environment.GetEnvironmentVariable("MSI_PRODUCTS");
+        private static string logFile;
+
+        public static void EnableLog(InstallLogModes logModes, string logFile) => Installer.logFile = logFile;
 
         public static void SetInternalUI(InstallUIOptions uiOptions)
         {
@@ -36,9 +44,9 @@ namespace Microsoft.Deployment.WindowsInstaller
         public static void ConfigureProduct(string productCode, int installLevel, InstallState installState, string commandLine)
         {
             File.WriteAllLines(ProductsFile, File.ReadAllLines(ProductsFile).Where(line => !line.StartsWith(productCode)));
-            if (commandLine.StartsWith("/l*v "))
+            if (logFile != null)
             {
-                File.WriteAllText(commandLine.Substring(5), "Removed " + productCode);
+                File.WriteAllText(logFile, "Removed " + productCode);
             }
         }
     }

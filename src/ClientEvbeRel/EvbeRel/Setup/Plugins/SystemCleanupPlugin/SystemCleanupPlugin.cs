@@ -70,7 +70,7 @@ namespace SystemCleanupPlugin
                         CNativeMethods.GetShortPathName(logDir, shortLogDir, shortLogDir.Capacity);
                         logDir = Path.Combine(shortLogDir.ToString(), String.Format(@"{0}{1}", prod.ProductCode, @".log")).Replace(@"-", String.Empty).Replace(@"{", String.Empty).Replace(@"}", String.Empty);
                     }
-                    logFilename = String.Format(@"/l*v {0}", logDir);
+                    Installer.EnableLog(InstallLogModes.Verbose, logDir);
                 }
                 Installer.ConfigureProduct(prod.ProductCode, 0, InstallState.Absent, logFilename);
             }
