@@ -25,9 +25,9 @@ namespace SystemCleanupPlugin
         public void RemovesRelatedProductsWithLogs()
         {
             File.WriteAllLines(root + "/OblUpgradeCodes.txt", new[] { installed[0].Substring(39).ToLower(), "no code", installed[1].Substring(39, 38) });
-            CSetupInit.GetInstance(false).MSILoggingFolder = root;
+            CSetupInit.GetInstance(false).MSILoggingFolder = root + "/MSI-Logs";
             Assert.Equal(new[] { installed[2] }, Run(new CBackgroundWin()));
-            Assert.True(File.Exists(root + "/TMOSetupLogs/" + installed[1].Substring(1, 36).Replace("-", "") + ".log"));
+            Assert.True(File.Exists(root + "/MSI-Logs/TMOSetupLogs/" + installed[1].Substring(1, 36).Replace("-", "") + ".log"));
         }
 
         [Fact]

@@ -68,7 +68,7 @@ namespace SystemCleanupPlugin
                     {
                         StringBuilder shortLogDir = new StringBuilder(260);
                         CNativeMethods.GetShortPathName(logDir, shortLogDir, shortLogDir.Capacity);
-                        logDir = Path.Combine(shortLogDir.ToString(), String.Format(@"{0}{1}", prod.ProductCode, @".log")).Replace(@"-", String.Empty).Replace(@"{", String.Empty).Replace(@"}", String.Empty);
+                        logDir = Path.Combine(shortLogDir.ToString(), String.Format(@"{0}{1}", prod.ProductCode.Replace(@"-", String.Empty).Replace(@"{", String.Empty).Replace(@"}", String.Empty), @".log"));
                     }
                     Installer.EnableLog(InstallLogModes.Verbose, logDir);
                 }
