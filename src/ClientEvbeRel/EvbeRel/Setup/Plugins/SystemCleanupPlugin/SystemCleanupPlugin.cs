@@ -56,7 +56,6 @@ namespace SystemCleanupPlugin
             {
                 Trace.WriteLine(String.Format(@"Removing {0} {1}...", prod.ProductName, prod.ProductVersion));
                 clientMainWindow.SendStatusProgressBarPerformStepEvent(new CStatusProgressBarPerformStepEventArgs(String.Format(@"Removing {0} {1}...", prod.ProductName, prod.ProductVersion)));
-                string logFilename = String.Empty;
                 SetupInitNS.CSetupInit init = CSetupInit.GetInstance(false);
                 if (init.EnableMSILogging)
                 {
@@ -72,7 +71,7 @@ namespace SystemCleanupPlugin
                     }
                     Installer.EnableLog(InstallLogModes.Verbose, logDir);
                 }
-                Installer.ConfigureProduct(prod.ProductCode, 0, InstallState.Absent, logFilename);
+                Installer.ConfigureProduct(prod.ProductCode, 0, InstallState.Absent, String.Empty);
             }
                 
         }
