@@ -56,7 +56,7 @@ namespace SystemCleanupPlugin
             {
                 Trace.WriteLine(String.Format(@"Removing {0} {1}...", prod.ProductName, prod.ProductVersion));
                 clientMainWindow.SendStatusProgressBarPerformStepEvent(new CStatusProgressBarPerformStepEventArgs(String.Format(@"Removing {0} {1}...", prod.ProductName, prod.ProductVersion)));
-                SetupInitNS.CSetupInit init = CSetupInit.GetInstance(false);
+                CSetupInit init = CSetupInit.GetInstance(false);
                 if (init.EnableMSILogging)
                 {
                     string logDir = Path.Combine(init.MSILoggingFolder, @"TMOSetupLogs");
