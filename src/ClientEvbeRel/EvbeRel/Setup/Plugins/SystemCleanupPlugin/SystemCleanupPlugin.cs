@@ -64,11 +64,9 @@ namespace SystemCleanupPlugin
                     {
                         Directory.CreateDirectory(logDir);
                     }
-                    {
-                        StringBuilder shortLogDir = new StringBuilder(260);
-                        CNativeMethods.GetShortPathName(logDir, shortLogDir, shortLogDir.Capacity);
-                        logDir = Path.Combine(shortLogDir.ToString(), String.Format(@"{0}{1}", prod.ProductCode.Replace(@"-", String.Empty).Replace(@"{", String.Empty).Replace(@"}", String.Empty), @".log"));
-                    }
+                    StringBuilder shortLogDir = new StringBuilder(260);
+                    CNativeMethods.GetShortPathName(logDir, shortLogDir, shortLogDir.Capacity);
+                    logDir = Path.Combine(shortLogDir.ToString(), String.Format(@"{0}{1}", prod.ProductCode.Replace(@"-", String.Empty).Replace(@"{", String.Empty).Replace(@"}", String.Empty), @".log"));
                     Installer.EnableLog(InstallLogModes.Verbose, logDir);
                 }
                 Installer.ConfigureProduct(prod.ProductCode, 0, InstallState.Absent, String.Empty);
