@@ -66,7 +66,7 @@ namespace SystemCleanupPlugin
                     }
                     StringBuilder shortLogDir = new StringBuilder(260);
                     CNativeMethods.GetShortPathName(logDir, shortLogDir, shortLogDir.Capacity);
-                    logDir = Path.Combine(shortLogDir.ToString(), String.Format(@"{0}{1}", prod.ProductCode.Replace(@"-", String.Empty).Replace(@"{", String.Empty).Replace(@"}", String.Empty), @".log"));
+                    logDir = Path.Combine(shortLogDir.ToString(), String.Format(@"{0}.log", prod.ProductCode.Replace(@"-", String.Empty).Replace(@"{", String.Empty).Replace(@"}", String.Empty)));
                     Installer.EnableLog(InstallLogModes.Verbose, logDir);
                 }
                 Installer.ConfigureProduct(prod.ProductCode, 0, InstallState.Absent, String.Empty);
