@@ -27,7 +27,7 @@ namespace SystemCleanupPlugin
             CBackgroundWin clientMainWindow = backWindow as CBackgroundWin;
             if (clientMainWindow == null)
             {
-                throw new ArgumentException("baackWindow");
+                throw new ArgumentException("backWindow");
             }
             Trace.WriteLine(@"Discovering obsolete products...");
             clientMainWindow.SendStatusProgressBarSetTextEvent(new CStatusProgressBarSetTextEventArgs(@"Discovering obsolete products...", false));
